@@ -13,7 +13,6 @@ using System.Web.Services;
 namespace ISVLookup
 {
     public enum LookupMode { Lookup, Assistant }
-    public enum LogOptions { None, Errors, All };
     /// <summary>
     /// Chooses how the lookup's create button behaves or whether it is shown.
     /// </summary>
@@ -145,6 +144,21 @@ namespace ISVLookup.CrmMetadataService3
 
         All = 16,
     }
+
+    [XmlTypeAttribute(Namespace = "http://schemas.microsoft.com/crm/2006/Metadata")]
+    [FlagsAttribute()]
+    public enum DisplayMasks
+    {
+
+        None = 0,
+    }
+
+    [XmlTypeAttribute(Namespace = "http://schemas.microsoft.com/crm/2006/Metadata")]
+    public enum PrivilegeType
+    {
+
+        None,
+    }
 }
 
 namespace ISVLookup.RelatedInformationService3
@@ -196,5 +210,12 @@ namespace ISVLookup.LocalCrmService3
         LeftOuter,
 
         Natural,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://schemas.microsoft.com/crm/2006/Query")]
+    public enum ConditionOperator
+    {
+
+        Equal,
     }
 }

@@ -2,31 +2,6 @@ namespace ISVLookup
 {
     using System.Xml;
 
-    public enum CreateButtonOptions { Quick=0, Entity=1, Window=2 }
-
-    /// <summary>
-    /// Maps the "style" attribute text to a create-button style. Matching is case-sensitive, and
-    /// any unknown value, null included, falls back to Quick.
-    /// </summary>
-    public class CreateButtonOptionsConverter
-    {
-        public static CreateButtonOptions Convert(string value)
-        {
-            switch (value)
-            {
-                case "quick":
-                    return CreateButtonOptions.Quick;
-
-                case "entity":
-                    return CreateButtonOptions.Entity;
-
-                case "window":
-                    return CreateButtonOptions.Window;
-            }
-            return CreateButtonOptions.Quick;
-        }
-    }
-    
     /// <summary>
     /// Settings read once from the XML options node. When the node is missing, every field keeps
     /// its default: Quick create, no distinct, 10 rows before scrolling, no logging.

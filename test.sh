@@ -1,0 +1,5 @@
+#!/usr/bin/env bash
+# Builds everything and runs all tests.
+set -euo pipefail
+cd "$(dirname "$0")"
+./build.sh mono-devel
