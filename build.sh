@@ -11,6 +11,6 @@ if [ ${#missing[@]} -gt 0 ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}"
 fi
-for project in 001_Setup/Setup.csproj 002_ISVLookup/ISVLookup.csproj; do
+for project in 001_Setup/Setup.csproj 002_ISVLookup/ISVLookup.csproj stubs/CrmServer/CrmServer.csproj; do
     dotnet build -nologo -v q "$project"
 done
