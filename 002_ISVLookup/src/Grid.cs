@@ -96,7 +96,7 @@ namespace ISVLookup {
 			_gridParams.AddNamedParameter("browse", "0");
 			_gridParams.AddNamedParameter("CategoryId", lookupList.CategoryId);
 			_gridParams.StandardLookupClass = lookupList.LookupClass;
-			_gridParams.AddNamedParameter("searchvalue", "");
+			_gridParams.AddNamedParameter("searchvalue", _gridParams.GetNamedParameter("searchvalue"));
 			_gridParams.AddNamedParameter("enablerefresh", "0");
 			_gridParams.AddNamedParameter("enablecolumnheader", "0");
 			_gridParams.AddNamedParameter("showjumpbar", "0");

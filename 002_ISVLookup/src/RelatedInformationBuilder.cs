@@ -70,6 +70,11 @@ namespace ISVLookup
         /// </summary>
         public string GetContextHtml()
         {
+            // Without a LookupList item there is nothing to search, so a plain message is
+            // returned instead of markup, before the Grid that reads the LookupList is created.
+            if (_lookupList == null)
+                return "Invalid parameters passed.";
+
             // Create the Grid class.
             Grid grid = new Grid(_context, _lookupList, _server, _formSubmitId, _additionalParams);
 
@@ -77,11 +82,6 @@ namespace ISVLookup
             // Options to log the failure before rethrowing.
             try
             {
-                // Without a LookupList item there is nothing to search, so a plain message is
-                // returned instead of markup.
-                if (_lookupList == null)
-                    return "Invalid parameters passed.";
-
                 // Create a string to contain the Html.
                 System.Text.StringBuilder data = new System.Text.StringBuilder();
 

@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="ISVLookup.RelatedInformationService3.Global" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="ISVLookup.RelatedInformationService3.CustomLookupService" %>
