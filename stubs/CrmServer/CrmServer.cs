@@ -155,7 +155,7 @@ namespace CrmServer {
                 if (part.Name == "filter") {
                     match = Matches(record, (XmlElement)part);
                 } else if (part.Name == "condition") {
-                    match = Matches(record, (XmlElement)part, Value(record, ((XmlElement)part).GetAttribute("attribute")));
+                    match = ConditionMatches((XmlElement)part, Value(record, ((XmlElement)part).GetAttribute("attribute")));
                 } else {
                     continue;
                 }
@@ -164,7 +164,7 @@ namespace CrmServer {
             return result;
         }
 
-        static bool Matches(XmlElement record, XmlElement condition, string value) {
+        static bool ConditionMatches(XmlElement condition, string value) {
             switch (condition.GetAttribute("operator")) {
                 case "eq":
                     return value != null && String.Compare(value, condition.GetAttribute("value"), true) == 0;
