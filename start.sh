@@ -16,11 +16,12 @@ fi
 run=$(mktemp -d)
 pids=()
 stop() {
+    local status=$?
     trap - EXIT INT TERM
     kill "${pids[@]}" 2>/dev/null || true
     wait 2>/dev/null || true
     rm -rf "$run"
-    exit 0
+    exit "$status"
 }
 trap stop EXIT INT TERM
 

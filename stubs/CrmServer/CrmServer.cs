@@ -19,6 +19,13 @@ namespace CrmServer {
         static string _directory = AppDomain.CurrentDomain.BaseDirectory;
         static XmlDocument _data = new XmlDocument();
 
+        // The SOAP services by path, each with the body element of the one call it answers.
+        static readonly Dictionary<string, string> Methods = new Dictionary<string, string> {
+            { "/mscrmservices/2006/crmservice.asmx", "fetchXml" },
+            { "/mscrmservices/2006/metadataservice.asmx", "RetrieveEntityMetadata" },
+            { "/appwebservices/relatedinformation.asmx", "GetContextHtml" },
+        };
+
         static void Main(string[] args) {
             int port = args.Length > 0 ? Int32.Parse(args[0]) : 5555;
             _data.Load(Path.Combine(_directory, "data.xml"));
@@ -56,8 +63,8 @@ namespace CrmServer {
                 Write(context.Response, 200, "text/html; charset=utf-8", File.ReadAllText(Path.Combine(_directory, "lookupsingle.html")));
                 return;
             }
-            if (context.Request.HttpMethod != "POST" || (path != "/mscrmservices/2006/crmservice.asmx" &&
-                path != "/mscrmservices/2006/metadataservice.asmx" && path != "/appwebservices/relatedinformation.asmx")) {
+            string method;
+            if (context.Request.HttpMethod != "POST" || !Methods.TryGetValue(path, out method)) {
                 Write(context.Response, 404, "text/plain", "Not found");
                 return;
             }
@@ -70,17 +77,15 @@ namespace CrmServer {
                 ns.AddNamespace("soap", SoapNamespace);
                 ns.AddNamespace("ws", WebServicesNamespace);
                 XmlElement call = (XmlElement)request.SelectSingleNode("/soap:Envelope/soap:Body/*", ns);
-                if (call == null || call.NamespaceURI != WebServicesNamespace) {
-                    throw new ArgumentException("The request holds no call of this service.");
+                if (call == null || call.NamespaceURI != WebServicesNamespace || call.LocalName != method) {
+                    throw new ArgumentException("The request holds no call of " + method + ".");
                 }
-                if (path.EndsWith("crmservice.asmx") && call.LocalName == "fetchXml") {
+                if (method == "fetchXml") {
                     body = "<FetchResult xmlns=\"" + WebServicesNamespace + "\">" + Escape(Fetch(call.InnerText)) + "</FetchResult>";
-                } else if (path.EndsWith("metadataservice.asmx") && call.LocalName == "RetrieveEntityMetadata") {
+                } else if (method == "RetrieveEntityMetadata") {
                     body = RetrieveEntityMetadata(Text(call, "ws:entityName", ns), Text(call, "ws:flags", ns));
-                } else if (path.EndsWith("relatedinformation.asmx") && call.LocalName == "GetContextHtml") {
-                    body = "<GetContextHtmlResponse xmlns=\"" + WebServicesNamespace + "\">" + Element("GetContextHtmlResult", Escape(GetContextHtml(call.SelectSingleNode("ws:context", ns)))) + "</GetContextHtmlResponse>";
                 } else {
-                    throw new ArgumentException("Unknown method " + call.LocalName + ".");
+                    body = "<GetContextHtmlResponse xmlns=\"" + WebServicesNamespace + "\">" + Element("GetContextHtmlResult", Escape(GetContextHtml(call.SelectSingleNode("ws:context", ns)))) + "</GetContextHtmlResponse>";
                 }
             } catch (Exception ex) {
                 string fault = "<soap:Fault><faultcode>soap:Server</faultcode><faultstring>Server was unable to process request.</faultstring>" +
