@@ -733,7 +733,7 @@ namespace ISVLookup {
 					string columnText = GetDataColumn(column, resultNode);
 					
 					if (!column.IsHidden) {
-						xml.AppendFormat("<td class=\"grid\"><nobr>{0}</nobr></td>", columnText);
+						xml.AppendFormat("<td class=\"grid\"><nobr>{0}</nobr></td>", HttpUtility.HtmlEncode(columnText));
 					}
 
 					// Check if the column has to be returned as well
@@ -747,9 +747,9 @@ namespace ISVLookup {
 					string dataXml = data.ToXml(_serverUtility);
 					xml.AppendFormat("<td class=\"grid\"><nobr>{0}</nobr></td>", dataXml);
 				}
+				xml.Append("</tr>");
 			}
 
-			xml.Append("</tr>");
 			return xml.ToString();
 		}
 
@@ -779,6 +779,7 @@ namespace ISVLookup {
 
 		private string GetAssistantDataRow(string id, string title, string data) {
 			StringBuilder xml = new StringBuilder();
+			title = HttpUtility.HtmlEncode(title);
 			
 			string icon = GetIcon(_entityMetadata.ObjectTypeCode);
 
@@ -810,7 +811,7 @@ namespace ISVLookup {
 				string columnText=string.Empty;
 				if(formAssistentNode != null)
 				{
-					
+					columnText = formAssistentNode.InnerText;
 					foreach(Column column in _columns) 
 					{
 						if(column.AttributeName == _formAssistantPrimaryField)
@@ -1098,8 +1099,10 @@ namespace ISVLookup {
 				xml.AppendFormat("{0}\r\n", "    crmGrid.InnerGrid.SelectRecords(0,0);");
 				xml.AppendFormat("{0}\r\n", "  }");
 			} else if (style == CreateButtonOptions.Full) {
-				if (_relatedEntityTypeCode != null && _relatedEntityTypeCode.Length > 0 && _relatedEntityId != null && _relatedEntityId.Length > 0) {
-					xml.AppendFormat("  window.execScript(\"locAddRelatedToNonForm({0},{1},'{2}', '')\");", _gridParams.EntityTypeCode, _relatedEntityTypeCode, _relatedEntityId);
+				int relatedEntityTypeCode;
+				if (Int32.TryParse(_relatedEntityTypeCode, out relatedEntityTypeCode) && _relatedEntityId != null && _relatedEntityId.Length > 0) {
+					// The id is escaped twice: for the quoted script and for the string around it.
+					xml.AppendFormat("  window.execScript(\"locAddRelatedToNonForm({0},{1},'{2}', '')\");", _gridParams.EntityTypeCode, relatedEntityTypeCode, HttpUtility.JavaScriptStringEncode(HttpUtility.JavaScriptStringEncode(_relatedEntityId)));
 				} else {
 					xml.AppendFormat("  window.open('/userdefined/edit.aspx?etc={0}', '_blank', 'width=800, height=600');\r\n", _gridParams.EntityTypeCode);
 				}

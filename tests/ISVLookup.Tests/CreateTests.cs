@@ -35,6 +35,7 @@ namespace ISVLookup.Tests {
             string page = _host.Get("/customLookup/LookupSingle.aspx?customLookupClass=account&searchValue=");
             Assert.Contains("<button disabled id=\"btnNew\"", page);
             Assert.Contains("<tr class=\"grid\" oid=\"{0000A002-0000-4000-8000-00000000A002}\">", page);
+            Assert.Contains("<td class=\"grid\"><nobr>Fabrikam &amp; Sons</nobr></td>", page);
         }
     }
 }

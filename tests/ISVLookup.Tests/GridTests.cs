@@ -2,7 +2,7 @@ using System.Net;
 using Xunit;
 
 namespace ISVLookup.Tests {
-    /// <summary>The rules of the grid, through the running site: 7 lookups of its 20.</summary>
+    /// <summary>The rules of the grid, through the running site: 9 lookups of its 20.</summary>
     [Collection("site")]
     public class GridTests {
         readonly Host _host;
@@ -48,6 +48,15 @@ namespace ISVLookup.Tests {
             Assert.Contains("title=\"Order by Full Name\"><nobr>Full Name<img", page);
             Assert.Contains("title=\"Order by E-mail Address\"><nobr>E-mail Address<img", page);
             Assert.Contains("You have ", page);
+        }
+
+        [Fact]
+        public void AssistantRowsShowTheAssistantFieldEncoded() {
+            Assert.Equal(new[] { "Adventure Works", "Contoso Ltd", "Fabrikam &amp; Sons" },
+                Host.AssistantNames(JobTests.ContextHtml(_host, JobTests.LookupList, "customLookupClass=account&searchValue=")));
+            // dynamic.xml's assistant field is not one of its columns.
+            Assert.Equal(new[] { "anna@adventure-works.example" },
+                Host.AssistantNames(JobTests.ContextHtml(_host, JobTests.LookupList, "customLookupClass=dynamic&searchValue=Anna")));
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace ISVLookup.Tests {
             "{0}<TipsCategory><CategoryId>tips</CategoryId><DisplayName>Tips</DisplayName><OrderIndex>1</OrderIndex><DisplayText>Type part of a name.</DisplayText></TipsCategory>" +
             "<ContextId>ctx1</ContextId><ControlId>parentcustomerid</ControlId><DisplayName>Parent</DisplayName></context>" +
             "<formXml /><formSubmitId>form</formSubmitId><additionalParams>{1}</additionalParams>";
-        const string LookupList = "<LookupList><CategoryId>contactLookup</CategoryId><CssClass>CategoryData</CssClass><DisplayName>Contacts</DisplayName><OrderIndex>0</OrderIndex>" +
+        public const string LookupList = "<LookupList><CategoryId>contactLookup</CategoryId><CssClass>CategoryData</CssClass><DisplayName>Contacts</DisplayName><OrderIndex>0</OrderIndex>" +
             "<ObjectType>2</ObjectType><TargetObjectType>2</TargetObjectType><DisplayField>fullname</DisplayField><LookupClass>BasicCustomer</LookupClass></LookupList>";
         static readonly string[] Smi = { "Anna Smithers", "David Smith", "John Smithson" };
 
