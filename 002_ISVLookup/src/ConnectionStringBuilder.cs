@@ -58,12 +58,12 @@ namespace ISVLookup {
         public string IntegratedSecurity {
             get { return _integratedSecurity; }
             set {
-                // Null, "true" or "sspi" in any case become "sspi", and "false" becomes "false".
-                // Any other value, such as "yes", is kept as given.
+                // Null, "true", "yes" or "sspi" in any case become "sspi", and "false" or "no"
+                // becomes "false". Any other value is kept as given.
                 string isValue = (value == null) ? "sspi" : value.ToLower();
-                if (isValue == "false") {
+                if (isValue == "false" || isValue == "no") {
                     _integratedSecurity = "false";
-                } else if (isValue == "true" || isValue == "sspi") {
+                } else if (isValue == "true" || isValue == "yes" || isValue == "sspi") {
                     _integratedSecurity = "sspi";
                 } else {
                     _integratedSecurity = value;

@@ -26,14 +26,16 @@ namespace ISVLookup
             {
                 foreach (string key in queryString.Keys)
                 {
+                    // An item without a name, such as "?a=1&b", has no key to store.
+                    if (key == null) continue;
                     // Add throws if the query string repeats a key in a different case, because
                     // the dictionary treats those keys as the same.
                     _queryParameters.Add(key, queryString[key]);
                     switch (key.ToLower())
                     {
                         case "pagenum":
-                            // This also writes "pageNum" back into the dictionary, replacing the
-                            // original key text.
+                            // This also writes the clamped value back into the dictionary, under
+                            // the original key text.
                             SetPageNumber(queryString[key]);
                             break;
 
@@ -249,7 +251,7 @@ namespace ISVLookup
             {
 				// pageNum is skipped here and written once after the loop from PageNumber, so the
 				// clamped value is always emitted even if a key in a different case was stored.
-				if (key != "pageNum")
+				if (Compare(key, "pageNum") != 0)
 				{
 					// Keys and values are attribute-encoded because they can come straight from
 					// the request query string.

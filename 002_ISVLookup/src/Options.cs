@@ -167,7 +167,7 @@ namespace ISVLookup
                     System.Web.Services.Protocols.SoapException soapException = e as System.Web.Services.Protocols.SoapException;
                     message = "A SoapException occurred:\r\n Message: " +
                          soapException.Message +
-                         "\r\n Details: " + soapException.Detail.InnerText +
+                         "\r\n Details: " + (soapException.Detail == null ? string.Empty : soapException.Detail.InnerText) +
                          "\r\n Exception: " + soapException.ToString();
                 }
                 else if (e is System.Net.WebException)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Web.Services.Protocols;
 using System.Xml;
 using Xunit;
 
@@ -70,6 +71,8 @@ namespace ISVLookup.Tests {
                 Assert.Equal(10, options.MaxRowsBeforeScroll);
                 options.LogTrace("traced {0}", 1);
                 Assert.Contains("traced 1", File.ReadAllText(log));
+                options.LogError(new SoapException("fault without detail", SoapException.ServerFaultCode));
+                Assert.Contains("Message: fault without detail", File.ReadAllText(log));
 
                 Assert.Equal(CreateButtonOptions.Hidden, new Options(Xml("<o><create style=\"window\" /></o>"), "/o").CreateButtonStyle);
                 Assert.Equal(CreateButtonOptions.Quick, new Options(Xml("<o />"), "/o").CreateButtonStyle);

@@ -84,7 +84,9 @@ namespace ISVLookup.RelatedInformationService3 {
                 try {
                     // A missing key makes OpenSubKey return null, and a missing value leaves the
                     // string null. Both throw here and are rethrown as ArgumentException.
-                    strCrmServiceUrl = (string) Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\MSCRM").GetValue("ServerUrl");
+                    using (Microsoft.Win32.RegistryKey crmKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\MSCRM")) {
+                        strCrmServiceUrl = (string) crmKey.GetValue("ServerUrl");
+                    }
                     // The trailing slash makes the suffix check and the appended path line up.
                     if (!strCrmServiceUrl.EndsWith("/")) {
                         strCrmServiceUrl += "/";
