@@ -44,8 +44,8 @@ namespace ISVLookup {
             XmlAttribute attrAttribute = node.Attributes["attribute"];
             _attribute = (attrAttribute == null) ? null : attrAttribute.InnerText;
 
-            XmlAttribute attrType2 = node.Attributes["dt"];
-            _dataType = (attrType2 == null) ? null : attrType2.InnerText;
+            XmlAttribute attrDataType = node.Attributes["dt"];
+            _dataType = (attrDataType == null) ? null : attrDataType.InnerText;
 
             XmlAttribute attrFormat = node.Attributes["format"];
             _dataFormat = (attrFormat == null) ? null : attrFormat.InnerText;
