@@ -24,7 +24,7 @@ namespace Setup
 		 }
 		 WebRequest req = WebRequest.Create("http://" + args[0] + "/_controls/lookup/lookupsingle.aspx?class=ParentLookup&objecttypes=1&browse=0");
 		 req.Credentials = CredentialCache.DefaultCredentials;
-		 // Uses the current Windows login (line 26). A failed request or error status throws here,
+		 // Uses the current Windows login. A failed request or error status throws here,
 		 // before any file is written.
 		 HttpWebResponse response = req.GetResponse() as HttpWebResponse;
 		 string pageText = null;

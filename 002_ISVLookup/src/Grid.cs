@@ -278,7 +278,7 @@ namespace ISVLookup {
 				_gridMessages = new Messages(_lookupDefinitionDoc, "/lookup/object/messages/message");
 				_buttons = new Messages(_lookupDefinitionDoc, "lookup/object/buttons/button");
 
-				XmlNode definitionNode = ((XmlNode) _lookupDefinitionDoc.DocumentElement).SelectSingleNode("object");
+				XmlNode definitionNode = _lookupDefinitionDoc.DocumentElement.SelectSingleNode("object");
 
 				_gridParams.EntityName = definitionNode.Attributes["type"].InnerText;
 
@@ -807,11 +807,11 @@ namespace ISVLookup {
 			foreach (XmlNode resultNode in resultnodes) {
 				
 				string id = resultNode.SelectSingleNode(_entityMetadata.PrimaryKey).InnerText;
-				XmlNode formAssistentNode = resultNode.SelectSingleNode(_formAssistantPrimaryField);
+				XmlNode formAssistantNode = resultNode.SelectSingleNode(_formAssistantPrimaryField);
 				string columnText=string.Empty;
-				if(formAssistentNode != null)
+				if(formAssistantNode != null)
 				{
-					columnText = formAssistentNode.InnerText;
+					columnText = formAssistantNode.InnerText;
 					foreach(Column column in _columns) 
 					{
 						if(column.AttributeName == _formAssistantPrimaryField)

@@ -73,9 +73,7 @@ namespace ISVLookup
             var node = xml.SelectSingleNode("resultset/result/systemuserid");
 
             // Throws if the result set is empty, since node is then null.
-            var id = new Guid(node.InnerText);
-
-            return id;
+            return new Guid(node.InnerText);
         }
 
         /// <summary>
